@@ -7,5 +7,12 @@ namespace IxveRio.EgoProtocol
     /// </summary>
     public class SoundManager : MonoBehaviour
     {
+        /// <summary>
+        /// Background music track indices for SoundPlayer.PlayBGM; the menu plays the first.
+        /// </summary>
+        public static class BGM
+        {
+            public const int none = 0;
+        }
     }
 }

@@ -23,6 +23,10 @@ namespace IxveRio.EgoProtocol
                 PlayerPrefs.SetString("Shaders", true.ToString());
             }
 
+            if(!PlayerPrefs.HasKey("PanelsSwitched")) {
+                PlayerPrefs.SetString("PanelsSwitched", false.ToString());
+            }
+
             if(!PlayerPrefs.HasKey("AdCounterClearStage")) {
                 PlayerPrefs.SetInt("AdCounterClearStage", 0);
             }

@@ -76,7 +76,10 @@ namespace IxveRio.EgoProtocol
 			var world = _repository.GetWorld(PlayerPrefs.GetString("CurrentIndex")).ResourceFilename;
 			DeckBackgroundImage.sprite = Resources.Load<Sprite>(world);
 			StageTitle.text = CurrentStage.Title;
-			PrepareIntroSplash();
+			PrepareAchievements();
+			// The intro follows the story splash, which confirms at once when the stage has no
+			// message.
+			StorySplash.OnStoryConfirmed += HandleOnStoryConfirmed;
 			// Mechanics must exist before PrepareInput, which subscribes its handlers to the input
 			// events.
 			PrepareMechanics();
@@ -269,6 +272,10 @@ namespace IxveRio.EgoProtocol
 				Invoke("LateInputEnable", 0.1f);
 			};
 			IntroSplash.Init(CurrentStage);
+			if(PlayerPrefs.GetString("ShowIntroSplash") == "false")
+			{
+				IntroSplash.Play();
+			}
 		}
 
 		void LateInputEnable()

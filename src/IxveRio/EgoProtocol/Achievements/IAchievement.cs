@@ -1,0 +1,7 @@
+namespace IxveRio.EgoProtocol.Achievements
+{
+    public interface IAchievement
+    {
+        string Title { get; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace IxveRio.EgoProtocol
+{
+    public enum CharacterPhysicsState
+    {
+        Standing,
+        Walking,
+        Rising,
+        Falling,
+        Landing
+    }
+}

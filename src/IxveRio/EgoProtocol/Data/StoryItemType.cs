@@ -1,0 +1,8 @@
+namespace IxveRio.EgoProtocol.Data
+{
+	public enum StoryItemType
+	{
+		Message,
+		Log
+	}
+}

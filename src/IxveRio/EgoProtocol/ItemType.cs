@@ -1,0 +1,12 @@
+namespace IxveRio.EgoProtocol
+{
+    public enum ItemType
+    {
+        Gizmo,
+        Ammo,
+        StoryLog,
+        Switch,
+        Exit,
+        Spikes
+    }
+}

@@ -1,0 +1,10 @@
+namespace IxveRio.EgoProtocol
+{
+    public enum MechanicsType
+    {
+        Columns,
+        Cross,
+        Swapper,
+        MissingTile
+    }
+}

@@ -1,0 +1,11 @@
+namespace IxveRio.EgoProtocol
+{
+    public enum TileAction
+    {
+        Nothing,
+        Start,
+        Jump,
+        Shoot,
+        Halt
+    }
+}

@@ -1,0 +1,8 @@
+namespace IxveRio.EgoProtocol
+{
+    public enum VerticalDirection
+    {
+        Up = 1,
+        Down = -1
+    }
+}
