@@ -461,6 +461,10 @@ namespace UnityEngine
                         continue;
                     }
                     var value = field.GetValue(source);
+                    if (field.FieldType.Namespace == "UnityEngine.Events")
+                    {
+                        value = Activator.CreateInstance(field.FieldType);
+                    }
                     object mapped;
                     if (value != null && map.TryGetValue(value, out mapped))
                     {
