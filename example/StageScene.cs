@@ -66,8 +66,8 @@ public static partial class Scenes
         Floor(tiles[2, 3], -4, 4);
         Floor(tiles[3, 1], -4, 2.25f);
         Floor(tiles[3, 3], -4, 4);
-        var step = Floor(tiles[2, 2], -0.5f, 0.5f);
-        step.transform.localPosition = new Vector3(0, -2.75f, 0);
+        var step = Floor(tiles[2, 2], -2.5f, -1.5f);
+        step.transform.localPosition = new Vector3(-2, -2.75f, 0);
         step.size = new Vector3(1, 0.5f, 2);
         for (var side = -1; side <= 1; side += 2)
         {
@@ -99,10 +99,10 @@ public static partial class Scenes
         Item(tiles[1, 2], "Ammo", -3, ItemType.Ammo);
         Item(tiles[1, 3], "Switch", -2, ItemType.Switch);
         Item(tiles[2, 1], "Exit", 0, ItemType.Exit).ClearOnCollected = false;
-        Item(tiles[3, 1], "Spikes", -0.5f, ItemType.Spikes).ClearOnCollected = false;
-        Item(tiles[3, 1], "StoryLog", 2.8f, ItemType.StoryLog);
-        var teleportA = Item<TeleportItem>(tiles[3, 1], "TeleportA", -2.5f, ItemType.Gizmo);
-        var teleportB = Item<TeleportItem>(tiles[3, 1], "TeleportB", 1.5f, ItemType.Gizmo);
+        Item(tiles[3, 1], "Spikes", -1.5f, ItemType.Spikes).ClearOnCollected = false;
+        Item(tiles[3, 1], "StoryLog", 3, ItemType.StoryLog);
+        var teleportA = Item<TeleportItem>(tiles[3, 1], "TeleportA", -3, ItemType.Gizmo);
+        var teleportB = Item<TeleportItem>(tiles[3, 1], "TeleportB", 0, ItemType.Gizmo);
         teleportA.Other = teleportB;
         teleportB.Other = teleportA;
 
@@ -114,7 +114,7 @@ public static partial class Scenes
         trap.AddComponent<TrapLedgeItem>().FloorCollider = Floor(tiles[3, 1], 2.25f, 4);
 
         var cannon = Make("Cannon", tiles[3, 1].transform);
-        cannon.transform.localPosition = new Vector3(0.5f, 1, 0);
+        cannon.transform.localPosition = new Vector3(1.5f, 1, 0);
         cannon.AddComponent<Cannon>().Bullet = BulletPrefab("CannonBullet", 0, 0.4f);
         Clips(cannon).AddLoop(2, "Shoot");
 

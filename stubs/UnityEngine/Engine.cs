@@ -399,6 +399,7 @@ namespace UnityEngine
             try
             {
                 copy = CloneTree(source, null, map);
+                copy.name = source.name + "(Clone)";
                 foreach (var pair in map.ToList())
                 {
                     if (pair.Key is Component && !(pair.Key is Transform))

@@ -26,7 +26,7 @@ namespace IxveRio.EgoProtocol
         private static readonly GameplayAchievement _jumper = new GameplayAchievement("Jumps", "Jumper", 10);
         private static readonly GameplayAchievement _patient = new GameplayAchievement("Stops", "Patient", 5);
         private static readonly GameplayAchievement _robotHunter = new GameplayAchievement("RobotsKilled", "Robot hunter", 3);
-        private static readonly GameplayAchievement _collector = new GameplayAchievement("AmmoCollected", "Collector", 5);
+        private static readonly GameplayAchievement _collector = new GameplayAchievement("AmmoCollected", "Collector", 2);
         private static readonly GameplayAchievement _reader = new GameplayAchievement("LogsCollected", "Reader", 1);
         private static readonly GameplayAchievement _firstClear = new GameplayAchievement("FirstClear", "First clear", 1);
         private static readonly GameplayAchievement _perfect = new GameplayAchievement("ThreeStars", "Perfect stage", 1);
