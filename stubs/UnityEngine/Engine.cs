@@ -53,10 +53,13 @@ namespace UnityEngine
             _scenes[scene] = build;
         }
 
-        /// <summary>Forgets every object, scene, static stand-in state and time, and reads the prefs saved in dataPath.</summary>
+        /// <summary>Ends the running game (OnDestroy for every object), forgets scenes, static stand-in state and time, and reads the prefs saved in dataPath.</summary>
         public static void Reset(string dataPath)
         {
-            Objects.Clear();
+            foreach (var go in Objects.ToList())
+            {
+                DestroyNow(go);
+            }
             Invokes.Clear();
             Coroutines.Clear();
             Later.Clear();

@@ -111,6 +111,11 @@ namespace IxveRio.EgoProtocol
 			presenter.EnqueueAchievement(e.Achievement);
 		}
 
+		void OnDestroy()
+		{
+			AchievementManager.AchievementEarned -= HandleAchievementEarned;
+		}
+
 		void HandleOnStoryConfirmed(object sender, EventArgs e)
 		{
 			StorySplash.gameObject.SetActive(false);
