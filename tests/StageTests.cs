@@ -480,8 +480,11 @@ public class StageTests
     {
         using (var game = new Game())
         {
-            game.Stage("D1S1").Do(Action, "wait 2.8", Action, "wait 20", "wait 2.5");
+            game.Do("wait 2", "press MainMenu.Play", "wait 0.1", "press World1.Select", "press D1S1.Click", "wait 6",
+                "press StorySplash.Confirm", "press IntroSplash.Play", "wait 0.5", "drag 8 -8 8 0", "wait 0.5", "drag 8 0 8 -8",
+                "wait 0.5", Action, "wait 2.8", Action, "wait 20");
             var shown = game.Show();
+            Assert.DoesNotContain(game.Lines, l => l.StartsWith("exception") || l.StartsWith("no button"));
             Assert.Contains("text CurrentStage: Stage 1 complete", shown);
             Assert.Contains("text Stars: {{{", shown);
             Assert.Contains("text Grade: Perfect!", shown);
