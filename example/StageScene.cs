@@ -203,10 +203,20 @@ public static partial class Scenes
         var panels = Add<SpritePanelsSetter>("SpritePanels", null);
         panels.LeftPanel = Add<SpriteRenderer>("LeftPanel", null);
         panels.RightPanel = Add<SpriteRenderer>("RightPanel", null);
-        panels.Columns = new SpritePanelsSetter.Set();
-        panels.Cross = new SpritePanelsSetter.Set();
-        panels.Swapper = new SpritePanelsSetter.Set();
-        panels.MissingTile = new SpritePanelsSetter.Set();
+        panels.Columns = PanelSet("Columns");
+        panels.Cross = PanelSet("Cross");
+        panels.Swapper = PanelSet("Swapper");
+        panels.MissingTile = PanelSet("MissingTile");
+    }
+
+    private static SpritePanelsSetter.Set PanelSet(string mechanics)
+    {
+        var set = new SpritePanelsSetter.Set();
+        set.Left = new Sprite();
+        set.Left.name = mechanics + " left";
+        set.Right = new Sprite();
+        set.Right.name = mechanics + " right";
+        return set;
     }
 
     private static BoxCollider Floor(Tile tile, float from, float to)

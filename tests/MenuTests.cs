@@ -92,15 +92,21 @@ public class MenuTests
     {
         using (var game = new Game())
         {
-            game.Do("wait 1.6", "press MainMenu.Play", "wait 0.1", "press NewSelectStage.Next");
+            game.Do("wait 1.6");
+            new StageRepository().SetStageCleared("D1S1", 10, 2, false);
+            game.Do("press MainMenu.Play", "wait 0.1", "press NewSelectStage.Next");
             Assert.Contains("text World2 title: World 2", game.Show());
             game.Do("press World2.Select");
             Assert.True(game.Saw("sound btnErr"));
             game.Do("press NewSelectStage.Previous", "press World1.Select");
             var shown = game.Show();
             Assert.Contains("text D1S1 number: 1", shown);
-            Assert.Contains("button D1S1.Click", shown);
-            Assert.DoesNotContain("button D1S2.Click", shown);
+            Assert.Contains("text D1S2 number: 2", shown);
+            Assert.DoesNotContain("button D1S3.Click", shown);
+            Assert.Equal(1, Game.Get<NewStageButton>().Fill.fillAmount);
+            var locked = UnityEngine.Object.FindObjectsOfType<NewStageButton>().First(b => b.name == "D1S3");
+            Assert.True(locked.Locked.gameObject.activeSelf);
+            Assert.False(locked.Unlocked.gameObject.activeSelf);
             game.Do("press D1S1.Click");
             Assert.True(game.Saw("scene D1S1"));
             Assert.Equal("D1S1", PlayerPrefs.GetString("CurrentIndex"));

@@ -552,6 +552,7 @@ public class StageTests
             game.Stage("D1S2");
             Assert.Equal(12, Camera.main.orthographicSize);
             Assert.Equal(1.25f, Game.Get<Light>().intensity);
+            Assert.Equal("Cross left", Game.Get<SpritePanelsSetter>().LeftPanel.sprite.name);
             var bloom = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.BloomOptimized>();
             Assert.True(bloom.enabled);
             game.Do("press CameraBloom.ToggleBloom");

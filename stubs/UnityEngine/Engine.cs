@@ -460,7 +460,7 @@ namespace UnityEngine
             {
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), true) && !field.IsDefined(typeof(CopiedOnInstantiate), true)))
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), true)))
                     {
                         continue;
                     }
@@ -478,11 +478,5 @@ namespace UnityEngine
                 }
             }
         }
-    }
-
-    /// <summary>Marks a stand-in's private state that Unity serializes with the component.</summary>
-    [AttributeUsage(AttributeTargets.Field)]
-    internal class CopiedOnInstantiate : Attribute
-    {
     }
 }
