@@ -174,6 +174,7 @@ public class StageTests
             game.Do("wait 0.4");
             Assert.False(Hero.IsHalting);
             Assert.Equal(0, Game.Get<HaltTimerCountdown>().GetComponent<CanvasGroup>().alpha);
+            Assert.Equal(2, AchievementManager.Stops);
         }
     }
 
@@ -197,6 +198,7 @@ public class StageTests
             game.Stage("D1S1").Do(Action, "wait 2.8", Action, "wait 0.3");
             Assert.True(Hero.transform.position.y > 6.5f);
             Assert.Equal(1, Hero.GetComponentInChildren<ParticleSystem>().played);
+            Assert.Equal(1, AchievementManager.Jumps);
             game.Do("wait 9");
             Assert.True(game.Saw("sound switch"));
             Assert.Equal(-1.9f, Hero.transform.position.y, 1);
