@@ -224,11 +224,16 @@ namespace UnityEngine
         {
             foreach (var behaviour in ActiveBehaviours())
             {
-                if (!behaviour.started && behaviour.awoken && behaviour.enabled && behaviour.gameObject.activeInHierarchy)
-                {
-                    behaviour.started = true;
-                    Call(behaviour, "Start");
-                }
+                StartOnce(behaviour);
+            }
+        }
+
+        private static void StartOnce(MonoBehaviour behaviour)
+        {
+            if (!behaviour.started && behaviour.awoken && behaviour.enabled && behaviour.gameObject.activeInHierarchy)
+            {
+                behaviour.started = true;
+                Call(behaviour, "Start");
             }
         }
 
@@ -251,11 +256,7 @@ namespace UnityEngine
             {
                 if (behaviour.enabled && behaviour.gameObject.activeInHierarchy && !behaviour.destroyed)
                 {
-                    if (!behaviour.started)
-                    {
-                        behaviour.started = true;
-                        Call(behaviour, "Start");
-                    }
+                    StartOnce(behaviour);
                     Call(behaviour, message);
                 }
             }
