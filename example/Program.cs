@@ -13,5 +13,6 @@ public static class Program
         while ((line = Console.ReadLine()) != null && Host.Execute(line))
         {
         }
+        UnityEngine.PlayerPrefs.Save();
     }
 }

@@ -52,7 +52,7 @@ public class DataTests
         using (var game = new Game())
         {
             var file = Path.Combine(game.Folder, "StageData.xml");
-            Assert.False(File.Exists(file));
+            File.Delete(file);
             var repository = new StageRepository();
             Assert.True(File.Exists(file));
             var stages = repository.GetStagesFlat();

@@ -177,6 +177,23 @@ public class MenuTests
     }
 
     [Fact]
+    public void Commands_RightAfterASceneLoadMeetTheStartedScene()
+    {
+        using (var game = new Game())
+        {
+            game.Do("wait 1.6", "press MainMenu.Tutorial", "press Tutorial.Next");
+            var shown = game.Show();
+            Assert.Contains("text Page2: Press the action button on action tiles.", shown);
+            Assert.DoesNotContain(shown, l => l.StartsWith("text Page1"));
+            game.Do("press Tutorial.Back", "press MainMenu.Play", "wait 0.1", "press World1.Select", "press D1S1.Click",
+                "press PauseMenu.Pause", "press GameOverMenu.Quit");
+            Assert.Contains(game.Show(), l => l.StartsWith("hero "));
+            Assert.True(game.Saw("no button GameOverMenu.Quit"));
+            Assert.DoesNotContain(game.Lines, l => l.StartsWith("exception"));
+        }
+    }
+
+    [Fact]
     public void Story_ListsTheCollectedLogShowsTheChosenTextAndGoesBack()
     {
         using (var game = new Game())

@@ -329,6 +329,11 @@ public class StageTests
             Assert.Equal(-8, Hero.transform.position.x, 1);
             Assert.True(game.Saw("sound teleport"));
             Assert.False(Hero.IsDead);
+            Game.Place(Hero, -11, -9.9f);
+            game.Do("wait 0.2");
+            Hero.Die();
+            game.Do("wait 1.2");
+            Assert.Equal(-11, Hero.transform.position.x, 1);
         }
     }
 

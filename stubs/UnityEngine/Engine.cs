@@ -110,6 +110,7 @@ namespace UnityEngine
             Application.loadedLevelName = scene;
             Print("scene " + scene);
             Build(_scenes[scene]);
+            StartAll();
         }
 
         /// <summary>Takes a scene-built object out of the scene, as a prefab asset that only Instantiate brings in.</summary>

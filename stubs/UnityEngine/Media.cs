@@ -76,6 +76,8 @@ namespace UnityEngine
             {
                 return;
             }
+            Engine.Invokes.RemoveAll(i => i.target == this && i.repeat < 0);
+            _playing.Clear();
             _playing.Add(key);
             var length = clip.Max(e => e.delay);
             foreach (var animationEvent in clip)
