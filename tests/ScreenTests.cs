@@ -68,7 +68,9 @@ public class ScreenTests
             select.Previous();
             select.Story();
             Assert.Equal("?from=Main menu&index=D1S1", PlayerPrefs.GetString("StorySceneQueryString"));
+            var index = PlayerPrefs.GetString("CurrentIndex");
             first.Buttons[1].GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(index, PlayerPrefs.GetString("CurrentIndex"));
             first.Buttons[0].GetComponent<Button>().onClick.Invoke();
             game.Do("wait 0.02");
             Assert.True(game.Saw("scene D1S1"));

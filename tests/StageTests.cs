@@ -70,6 +70,8 @@ public class StageTests
             Assert.Equal(2, game.Lines.Count(l => l == "scene D1S1"));
             Assert.True(Game.Get<StageEngine>().GameStarted);
             Assert.Null(Game.Get<IntroSplash>());
+            game.Do("press PauseMenu.Pause", "press PauseMenu.Stages", "wait 0.1", "press World1.Select", "press D1S1.Click", "press StorySplash.Confirm");
+            Assert.Contains("button IntroSplash.Play", game.Show());
         }
     }
 

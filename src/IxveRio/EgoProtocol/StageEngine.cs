@@ -279,6 +279,7 @@ namespace IxveRio.EgoProtocol
 			IntroSplash.Init(CurrentStage);
 			if(PlayerPrefs.GetString("ShowIntroSplash") == "false")
 			{
+				PlayerPrefs.SetString("ShowIntroSplash", "true");
 				IntroSplash.Play();
 			}
 		}
