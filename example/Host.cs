@@ -147,6 +147,11 @@ public static class Host
             Engine.Print("hero " + hero.transform.position + " " + hero.CharacterPhysics.CurrentState + (hero.IsDead ? " dead" : "")
                 + " ammo " + hero.AmmoCount + " gizmos " + hero.GizmoCount);
         }
+        var action = UnityEngine.Object.FindObjectOfType<NewActionButton>();
+        if (action != null && action.TextSprite.gameObject.activeInHierarchy && action.TextSprite.sprite != null)
+        {
+            Engine.Print("action " + action.TextSprite.sprite.name);
+        }
         if (hero != null && TileMechanicsBase.Tiles != null)
         {
             foreach (var tile in TileMechanicsBase.Tiles.OrderBy(t => t.Row).ThenBy(t => t.Column))

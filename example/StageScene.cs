@@ -64,7 +64,7 @@ public static partial class Scenes
         Floor(tiles[2, 1], -4, 4);
         Floor(tiles[2, 2], -4, 4);
         Floor(tiles[2, 3], -4, 4);
-        Floor(tiles[3, 1], -4, 2.25f);
+        Floor(tiles[3, 1], -2, 4);
         Floor(tiles[3, 3], -4, 4);
         var step = Floor(tiles[2, 2], -2.5f, -1.5f);
         step.transform.localPosition = new Vector3(-2, -2.75f, 0);
@@ -99,22 +99,22 @@ public static partial class Scenes
         Item(tiles[1, 2], "Ammo", -3, ItemType.Ammo);
         Item(tiles[1, 3], "Switch", -2, ItemType.Switch);
         Item(tiles[2, 1], "Exit", 0, ItemType.Exit).ClearOnCollected = false;
-        Item(tiles[3, 1], "Spikes", -1.5f, ItemType.Spikes).ClearOnCollected = false;
+        Item(tiles[1, 1], "Spikes", -3.5f, ItemType.Spikes).ClearOnCollected = false;
         Item(tiles[3, 1], "StoryLog", 3, ItemType.StoryLog);
-        var teleportA = Item<TeleportItem>(tiles[3, 1], "TeleportA", -3, ItemType.Gizmo);
-        var teleportB = Item<TeleportItem>(tiles[3, 1], "TeleportB", 0, ItemType.Gizmo);
+        var teleportA = Item<TeleportItem>(tiles[3, 1], "TeleportA", 1, ItemType.Gizmo);
+        var teleportB = Item<TeleportItem>(tiles[2, 1], "TeleportB", -3, ItemType.Gizmo);
         teleportA.Other = teleportB;
         teleportB.Other = teleportA;
 
         var trap = Make("TrapLedge", tiles[3, 1].transform, typeof(BoxCollider));
-        trap.transform.localPosition = new Vector3(3.125f, -2.5f, 0);
-        trap.GetComponent<BoxCollider>().size = new Vector3(1.75f, 1, 1);
+        trap.transform.localPosition = new Vector3(-3, -2.5f, 0);
+        trap.GetComponent<BoxCollider>().size = new Vector3(2, 1, 1);
         trap.GetComponent<BoxCollider>().isTrigger = true;
         Clips(trap, "Clear", 0.5, "FadeAnimationEndedCallback");
-        trap.AddComponent<TrapLedgeItem>().FloorCollider = Floor(tiles[3, 1], 2.25f, 4);
+        trap.AddComponent<TrapLedgeItem>().FloorCollider = Floor(tiles[3, 1], -4, -2);
 
-        var cannon = Make("Cannon", tiles[3, 1].transform);
-        cannon.transform.localPosition = new Vector3(1.5f, 1, 0);
+        var cannon = Make("Cannon", tiles[3, 3].transform);
+        cannon.transform.localPosition = new Vector3(-3.5f, 1, 0);
         cannon.AddComponent<Cannon>().Bullet = BulletPrefab("CannonBullet", 0, 0.4f);
         Clips(cannon).AddLoop(2, "Shoot");
 
@@ -182,7 +182,16 @@ public static partial class Scenes
         button.Arrow = Add<SpriteRenderer>("Arrow", button.transform);
         button.Button = Add<SpriteRenderer>("Button", button.transform);
         button.ButtonAnimator = button.gameObject.AddComponent<Animator>();
+        button.GoSprite = Blank("Go");
+        button.HaltSprite = Blank("Halt");
+        button.ShootSprite = Blank("Shoot");
+        button.JumpSprite = Blank("Jump");
+        button.ButtonOnSprite = Blank("ButtonOn");
+        button.ButtonOffSprite = Blank("ButtonOff");
         var inspector = Add<TileActionInspector>("TileActionInspector", null);
+        inspector.JumpSprite = Blank("JumpIcon");
+        inspector.HaltSprite = Blank("HaltIcon");
+        inspector.ShootSprite = Blank("ShootIcon");
         inspector.Indicator = Engine.MakePrefab(Make("ActionIcon", null, typeof(SpriteRenderer)));
         Add<SwitchCrosshair>("Crosshair", null).Outside = Make("CrosshairOutside", null);
 
@@ -217,6 +226,14 @@ public static partial class Scenes
         set.Right = new Sprite();
         set.Right.name = mechanics + " right";
         return set;
+    }
+
+    /// <summary>A blank placeholder for missing art, named after its field.</summary>
+    private static Sprite Blank(string name)
+    {
+        var sprite = new Sprite();
+        sprite.name = name;
+        return sprite;
     }
 
     private static BoxCollider Floor(Tile tile, float from, float to)

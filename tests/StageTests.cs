@@ -145,13 +145,20 @@ public class StageTests
         {
             game.Stage("D1S1");
             var button = Game.Get<NewActionButton>();
-            Assert.True(button.TextSprite.gameObject.activeSelf);
+            Assert.Contains("action Go", game.Show());
             Assert.Equal(3, Object.FindObjectsOfType<SpriteRenderer>().Count(s => s.name == "ActionIcon(Clone)"));
             game.Do(Action, "wait 1");
             Assert.True(Hero.transform.position.x > -9);
             Assert.False(button.TextSprite.gameObject.activeSelf);
             Assert.Equal(0, Object.FindObjectsOfType<SpriteRenderer>().Count(s => s.name == "ActionIcon(Clone)"));
             Assert.Null(Game.Get<SwitchCrosshair>());
+            Assert.Equal(new[] { "action Jump" }, game.Do("wait 1.8").Show().Where(l => l.StartsWith("action")).ToArray());
+            Assert.Equal(new[] { "action Halt" }, game.Do(Action, "wait 3.5").Show().Where(l => l.StartsWith("action")).ToArray());
+            Assert.Equal(new[] { "action Go" }, game.Do(Action).Show().Where(l => l.StartsWith("action")).ToArray());
+            Assert.Equal(new[] { "action Halt" }, game.Do(Action).Show().Where(l => l.StartsWith("action")).ToArray());
+            Assert.DoesNotContain(game.Do("wait 3").Show(), l => l.StartsWith("action"));
+            Game.Place(Hero, 5.5f, -9.9f);
+            Assert.Equal(new[] { "action Shoot" }, game.Do("wait 0.1").Show().Where(l => l.StartsWith("action")).ToArray());
         }
     }
 
@@ -186,7 +193,7 @@ public class StageTests
         using (var game = new Game())
         {
             game.Stage("D1S1");
-            Game.Place(Hero, 5, -9.9f);
+            Game.Place(Hero, 5.5f, -9.9f);
             game.Do("wait 0.2", Action);
             Assert.True(game.Saw("sound no_ammo"));
         }
@@ -314,7 +321,7 @@ public class StageTests
         using (var game = new Game())
         {
             game.Stage("D1S1");
-            Game.Place(Hero, -9.5f, -9.9f);
+            Game.Place(Hero, -11.5f, 6.1f);
             game.Do("wait 0.1");
             Assert.True(Hero.IsDead);
         }
@@ -326,29 +333,33 @@ public class StageTests
         using (var game = new Game())
         {
             game.Stage("D1S1");
-            Game.Place(Hero, -11, -9.9f);
+            Game.Place(Hero, -7, -9.9f);
             game.Do("wait 1.2");
-            Assert.Equal(-8, Hero.transform.position.x, 1);
+            Assert.Equal(-11, Hero.transform.position.x, 1);
             Assert.True(game.Saw("sound teleport"));
             Assert.False(Hero.IsDead);
-            Game.Place(Hero, -11, -9.9f);
+            Game.Place(Hero, -7, -9.9f);
             game.Do("wait 0.2");
             Hero.Die();
             game.Do("wait 1.2");
-            Assert.Equal(-11, Hero.transform.position.x, 1);
+            Assert.Equal(-7, Hero.transform.position.x, 1);
         }
     }
 
     [Fact]
-    public void Items_StoryLogIsCollectedAndTheTrapLedgeGivesWay()
+    public void Items_StoryLogTakenOnTheWayToTheExitIsSeenAndTheTrapLedgeGivesWay()
     {
         using (var game = new Game())
         {
-            game.Stage("D1S1");
-            Game.Place(Hero, -5, -9.9f);
-            game.Do("wait 0.1");
+            game.Stage("D1S1").Do(Action, "wait 2.8", Action, "drag -8 -8 -8 0", "wait 20");
             Assert.Equal(1, AchievementManager.LogsCollected);
-            game.Do("wait 1.5");
+            Assert.True(game.Saw("sound teleport"));
+            Assert.True(game.Saw("scene New Stage clear"));
+            Assert.True(new StoryDataRepository().StoryItems.First(i => i.Index == "D1S1" && i.ItemType == StoryItemType.Log).Seen);
+        }
+        using (var game = new Game())
+        {
+            game.Stage("D1S1").Do(Action, "wait 25");
             Assert.False(Game.Get<TrapLedgeItem>().FloorCollider.enabled);
             Assert.True(Hero.IsDead);
         }
@@ -362,7 +373,7 @@ public class StageTests
             game.Stage("D1S1");
             Game.Place(Hero, -3, 6.1f);
             game.Do("wait 0.2");
-            Game.Place(Hero, 5, -9.9f);
+            Game.Place(Hero, 5.5f, -9.9f);
             game.Do("wait 0.2", Action, "wait 0.5");
             Assert.True(game.Saw("sound shoot"));
             Assert.True(game.Saw("sound door"));
@@ -378,7 +389,7 @@ public class StageTests
         {
             game.Stage("D1S1");
             var robot = Game.Get<EnemyRobot>();
-            Game.Place(Hero, 5, -9.9f);
+            Game.Place(Hero, 5.5f, -9.9f);
             game.Do("wait 1");
             var x = robot.transform.position.x;
             game.Do("wait 4");
@@ -414,7 +425,7 @@ public class StageTests
         using (var game = new Game())
         {
             game.Stage("D1S1");
-            Game.Place(Hero, -6.5f, -9.9f);
+            Game.Place(Hero, 4.5f, -9.9f);
             game.Do("wait 2.5");
             Assert.True(Hero.IsDead);
         }
@@ -427,8 +438,8 @@ public class StageTests
         {
             game.Stage("D1S1").Do("wait 2");
             Assert.Contains("text Timer: 0 / 60", game.Show());
-            game.Do(Action);
-            Game.Place(Hero, 0, -1.9f);
+            game.Do("drag 0 -8 0 0", Action);
+            Game.Place(Hero, 10, -1.9f);
             game.Do("wait 3");
             Assert.Contains("text Timer: 3 / 60", game.Show());
             Assert.Equal(Color.white.r, Game.Get<TempTimer>().GetComponent<Text>().color.g);
@@ -454,8 +465,8 @@ public class StageTests
     {
         using (var game = new Game())
         {
-            game.Stage("D1S1").Do(Action);
-            Game.Place(Hero, 5, -9.9f);
+            game.Stage("D1S1");
+            Game.Place(Hero, 10, -1.9f);
             game.Do("wait 9.5");
             Assert.False(Game.Get<StageEngine>().RestartButton.gameObject.activeSelf);
             game.Do("wait 1", "press RestartButton.Restart");
