@@ -13,7 +13,7 @@ namespace UnityEngine
             public string method;
         }
 
-        /// <summary>Host: animation events of the clips, each sent after its delay once its trigger or parameter value starts the clip.</summary>
+        /// <summary>Host: animation events of the clips, each sent after its delay once its trigger or parameter value starts the clip; a clip that another starts sends no more.</summary>
         public List<Event> Events = new List<Event>();
         private Dictionary<string, int> _parameters = new Dictionary<string, int>();
         private HashSet<string> _playing = new HashSet<string>();
