@@ -221,14 +221,12 @@ public static partial class Scenes
     private static SpritePanelsSetter.Set PanelSet(string mechanics)
     {
         var set = new SpritePanelsSetter.Set();
-        set.Left = new Sprite();
-        set.Left.name = mechanics + " left";
-        set.Right = new Sprite();
-        set.Right.name = mechanics + " right";
+        set.Left = Blank(mechanics + " left");
+        set.Right = Blank(mechanics + " right");
         return set;
     }
 
-    /// <summary>A blank placeholder for missing art, named after its field.</summary>
+    /// <summary>A blank placeholder for missing art, named after what it stands for.</summary>
     private static Sprite Blank(string name)
     {
         var sprite = new Sprite();
