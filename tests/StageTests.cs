@@ -204,7 +204,9 @@ public class StageTests
     {
         using (var game = new Game())
         {
-            game.Stage("D1S1").Do(Action, "wait 2.8", Action, "wait 0.3");
+            game.Stage("D1S1").Do(Action, "wait 2.8", Action, "wait 0.06");
+            Assert.False(Hero.CharacterPhysics.IsGrounded);
+            game.Do("wait 0.24");
             Assert.True(Hero.transform.position.y > 6.5f);
             Assert.Equal(1, Hero.GetComponentInChildren<ParticleSystem>().played);
             Assert.Equal(1, AchievementManager.Jumps);
@@ -527,6 +529,13 @@ public class StageTests
             game.Do("wait 1.6");
             new StageRepository().SetStageCleared("D5S45", 70, 0, false);
             PlayerPrefs.SetString("CurrentIndex", "D5S45");
+            var clear = new GameObject("StageClear").AddComponent<StageClear>();
+            clear.CurrentStageTextField = clear.StatsTimeText = clear.StatsCoinsText = clear.gameObject.AddComponent<Text>();
+            clear.Loading = (RectTransform)new GameObject("Loading").transform;
+            clear.Loading.gameObject.SetActive(false);
+            game.Do("wait 0.1");
+            clear.Next();
+            Assert.False(clear.Loading.gameObject.activeSelf);
             Application.LoadLevel("New Stage clear");
             game.Do("wait 0.1", "press NewStageClear.Restart");
             Assert.True(game.Saw("scene D5S45"));

@@ -39,8 +39,8 @@ namespace IxveRio.EgoProtocol
                     _image.sprite = ShootAction;
                     break;
                 default:
-                    _image.gameObject.SetActive(false);
-                    break;
+                    Hide();
+                    return;
             }
 
             // Repeated Show calls only swap the sprite; the show animation runs only on the

@@ -331,12 +331,12 @@ namespace IxveRio.EgoProtocol
                         }
 
                         // The hit event fires once on the step the hero lands.
-                        if (!_isGrounded)
+                        if (!_isGrounded && _velocity.y < 0.15f)
                         {
                             NotifyVerticalRaycastHit(hit);
                         }
 
-                        grounded = true;
+                        grounded = _velocity.y < 0.15f;
                         break;
                     }
                 }

@@ -55,8 +55,8 @@ namespace IxveRio.EgoProtocol {
     }
 
     private void HandleOnAmmoCountChanged(object sender, EventArgs e) {
-      // Picking up ammo on a shoot tile reactivates the button without rechecking for a target.
-      if (_currentAction == TileAction.Shoot && _character.AmmoCount > 0) {
+      // Picking up ammo on a shoot tile reactivates the button while the tile has a target.
+      if (_currentAction == TileAction.Shoot && _character.AmmoCount > 0 && TileHasShootingTarget(_currentTile)) {
         Activate();
       }
     }

@@ -61,12 +61,12 @@ namespace IxveRio.EgoProtocol
 
         public void Next()
         {
-            Loading.gameObject.SetActive(true);
-            // On the final stage nextIndex is empty and nothing loads, though the loading overlay
-            // stays shown.
+            // On the final stage nextIndex is empty and nothing loads, so the loading overlay stays
+            // hidden.
             var nextIndex = _repository.GetNextIndex(PlayerPrefs.GetString("CurrentIndex"));
             if (!string.IsNullOrEmpty(nextIndex))
             {
+                Loading.gameObject.SetActive(true);
                 PlayerPrefs.SetString("ShowIntroSplash", "true");
                 PlayerPrefs.SetString("CurrentIndex", nextIndex);
                 Application.LoadLevel(nextIndex);

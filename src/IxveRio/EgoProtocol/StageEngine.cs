@@ -47,6 +47,7 @@ namespace IxveRio.EgoProtocol
 		bool _logCollected = false;
 		Tile _lastFrameTile = null;
 		bool _stuckCheckerRunning;
+		IEnumerator _stuckChecker;
 
 		StageRepository _repository;
 		public Stage CurrentStage { get; private set; }
@@ -330,9 +331,10 @@ namespace IxveRio.EgoProtocol
 				{
 					if(_stuckCheckerRunning == true)
 					{
-						StopCoroutine(CheckIfStuck(suspectTile));
+						StopCoroutine(_stuckChecker);
 					}
-					StartCoroutine(CheckIfStuck(suspectTile));
+					_stuckChecker = CheckIfStuck(suspectTile);
+					StartCoroutine(_stuckChecker);
 				}
 			}
 			_lastFrameTile = suspectTile;

@@ -59,9 +59,9 @@ namespace IxveRio.EgoProtocol
 			if(!IsMoving)
 			{
 				BoxCollider.enabled = true;
-				// The collider centre is local, so this puts it at a world position as an offset;
+				// The collider centre is local, so it is set to the offset to the target;
 				// MoveFraction keeps it on the target as the tile moves.
-				BoxCollider.center = position;
+				BoxCollider.center = position - transform.position;
 				_targetPosition = position;
 				_startingPosition = transform.position;
 				_startTime = Time.time;
