@@ -14,7 +14,7 @@ namespace IxveRio.EgoProtocol
         private SoundPlayer _soundPlayer;
         private bool _buttonsShown;
 
-        public bool _showingButtons
+        public bool ShowingButtons
         {
             get { return _buttonsShown; }
             set { _buttonsShown = value; }
@@ -62,7 +62,7 @@ namespace IxveRio.EgoProtocol
             }
 
             _selectedPresenter = sender as WorldPresenter;
-            _showingButtons = true;
+            ShowingButtons = true;
         }
 
         public void Next()
@@ -76,13 +76,13 @@ namespace IxveRio.EgoProtocol
 
                 // In button mode the current grid is hidden and the next world's grid shown with
                 // its panel hidden, so paging keeps the same mode.
-                if (!_showingButtons) Presenters[_cursor].Hide();
-                if (_showingButtons) Presenters[_cursor].ButtonGrid.Hide();
+                if (!ShowingButtons) Presenters[_cursor].Hide();
+                if (ShowingButtons) Presenters[_cursor].ButtonGrid.Hide();
 
                 _cursor++;
 
-                if (!_showingButtons) Presenters[_cursor].Show();
-                if (_showingButtons)
+                if (!ShowingButtons) Presenters[_cursor].Show();
+                if (ShowingButtons)
                 {
                     Presenters[_cursor].Hide();
                     Presenters[_cursor].ButtonGrid.Show();
@@ -99,13 +99,13 @@ namespace IxveRio.EgoProtocol
                     _soundPlayer.PlayClip("btnHi");
                 }
 
-                if (!_showingButtons) Presenters[_cursor].Hide();
-                if (_showingButtons) Presenters[_cursor].ButtonGrid.Hide();
+                if (!ShowingButtons) Presenters[_cursor].Hide();
+                if (ShowingButtons) Presenters[_cursor].ButtonGrid.Hide();
 
                 _cursor--;
 
-                if (!_showingButtons) Presenters[_cursor].Show();
-                if (_showingButtons)
+                if (!ShowingButtons) Presenters[_cursor].Show();
+                if (ShowingButtons)
                 {
                     Presenters[_cursor].Hide();
                     Presenters[_cursor].ButtonGrid.Show();
@@ -129,7 +129,7 @@ namespace IxveRio.EgoProtocol
             else
             {
                 _selectedPresenter = null;
-                _showingButtons = false;
+                ShowingButtons = false;
                 Presenters[_cursor].Show();
             }
         }

@@ -141,7 +141,7 @@ namespace IxveRio.EgoProtocol
 
         private void NextAfterAd()
         {
-            var playerPrefs = PlayerPrefs.GetString("CurrentIndex");
+            var currentIndex = PlayerPrefs.GetString("CurrentIndex");
             if (_soundPlayer != null)
             {
                 _soundPlayer.PlayClip("btnHi");
@@ -149,7 +149,7 @@ namespace IxveRio.EgoProtocol
 
             // An empty next index means the final stage was cleared, which sends the player to the
             // congrats scene instead.
-            var nextIndex = this._repository.GetNextIndex(playerPrefs);
+            var nextIndex = this._repository.GetNextIndex(currentIndex);
             if (!string.IsNullOrEmpty(nextIndex))
             {
                 LoadingScreen.gameObject.SetActive(true);

@@ -12,7 +12,7 @@ namespace IxveRio.EgoProtocol
         private Text _text;
         private int _tick;
         private string _tailText;
-        private float _startTime = .0f;
+        private float _elapsedTime = .0f;
         private bool _enabled;
         private StageEngine _engine;
 
@@ -23,7 +23,7 @@ namespace IxveRio.EgoProtocol
         /// </summary>
         public int CurrentTime
         {
-            get { return Int32.Parse(_startTime.ToString("F0")); }
+            get { return Int32.Parse(_elapsedTime.ToString("F0")); }
         }
 
         private void Awake()
@@ -54,16 +54,16 @@ namespace IxveRio.EgoProtocol
             {
                 // Truncates while the text rounds. With a target of 30, 29.6 shows "30" but stays
                 // uncoloured until 30.0.
-                if ((int) _startTime >= _engine.CurrentStage.TargetTime)
+                if ((int) _elapsedTime >= _engine.CurrentStage.TargetTime)
                 {
                     _text.color = Color.red;
                 }
 
                 // Counting stops once the time passes 99, so the value ends just over 99.
-                if (_startTime < 99)
+                if (_elapsedTime < 99)
                 {
-                    _startTime += Time.deltaTime;
-                    _text.text = _startTime.ToString("F0") + _tailText;
+                    _elapsedTime += Time.deltaTime;
+                    _text.text = _elapsedTime.ToString("F0") + _tailText;
                 }
             }
         }
