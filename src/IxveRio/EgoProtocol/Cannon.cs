@@ -52,9 +52,8 @@ namespace IxveRio.EgoProtocol
         private void HandleOnBulletCollision(object sender, BulletCollisionEventArgs e)
         {
             Bullet bullet = sender as Bullet;
-            CharacterAI character = null;
             // Any collision ends the bullet; only a CharacterAI also raises OnPlayerHit.
-            if ((character = e.GameObject.GetComponent<CharacterAI>()) != null)
+            if (e.GameObject.GetComponent<CharacterAI>() != null)
             {
                 if (OnPlayerHit != null)
                 {

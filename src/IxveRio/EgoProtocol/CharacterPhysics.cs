@@ -51,7 +51,7 @@ namespace IxveRio.EgoProtocol
         public CharacterPhysicsState CurrentState { get; private set; }
 
         /// <summary>
-        /// Not read by the shown code; ammo lives on CharacterAI.
+        /// Not read anywhere; ammo lives on CharacterAI.
         /// </summary>
         public int AmmoCount { get; set; }
 

@@ -37,9 +37,7 @@ namespace IxveRio.EgoProtocol
 
             PlayerPrefs.Save();
 
-            var repository = new Data.StageRepository();
-            // Called only to construct the repository at start-up; the string result is discarded.
-            repository.ToString();
+            new Data.StageRepository();
             
             if (Time.timeScale != 1)
             {

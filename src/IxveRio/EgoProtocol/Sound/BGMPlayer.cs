@@ -11,7 +11,7 @@ namespace IxveRio.EgoProtocol.Sound
         public bool Muted
         {
             // Muted means zero volume, and unmuting sets it back to full, 1.
-            get { return this._audioSource.volume > 0 ? false : true; }
+            get { return this._audioSource.volume <= 0; }
             set { this._audioSource.volume = value ? 0 : 1; }
         }
 
